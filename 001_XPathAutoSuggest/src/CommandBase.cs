@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Input;
+using XPathTool;
 
 namespace XPathAutoSuggest
 {
@@ -75,6 +76,24 @@ namespace XPathAutoSuggest
         {
             base.Execute(parameter);
             ((ViewModels.HelpLinks_ViewModel)_MV).CloseLinksCommandExecute();
+        }
+    }
+
+    public class ValidateXmlCommand : CommandBase
+    {
+        public ValidateXmlCommand(IXPathToolVm newModelView)
+            : base(newModelView)
+        {
+        }
+
+        public override bool CanExecute(object parameter)
+        {
+            return ((ModelView_MainWindow)_MV).ValidateXmlCommandCanExecute();
+        }
+
+        public override void Execute(object parameter)
+        {
+            ((ModelView_MainWindow)_MV).ValidateXmlCommandExecute();
         }
     }
 }

@@ -1,3 +1,5 @@
+using XPathTool;
+
 namespace XPathAutoSuggest
 {    
     /// <summary>

@@ -6,6 +6,7 @@ using System.Windows;
 using System.Xml;
 using System.IO;
 using System.Windows.Input;
+using XPathTool;
 
 namespace XPathAutoSuggest
 {

@@ -8,6 +8,7 @@ using System.Text.RegularExpressions ;
 using System.Windows;
 using System.Windows.Forms;
 using System.Collections.ObjectModel;
+using XPathTool;
 
 namespace XPathAutoSuggest
 {
@@ -117,8 +118,9 @@ namespace XPathAutoSuggest
             {
                 GetNode(allXml, out aNode, ref p, ref tagStart);
 
-                // Stops once an element tag ends past the selected text.
-                if (aNode.NodeType == XmlHelperNodeType.Normal && p > selectionStart + selectedText.Length)
+                // Stops at a closing tag that ends past the selected text, so the element that
+                // holds the selection stays on the stack.
+                if (aNode.NodeType == XmlHelperNodeType.ClosingTag && p > selectionStart + selectedText.Length)
                     break;
 
                 if (aNode.NodeType == XmlHelperNodeType.ClosingTag)

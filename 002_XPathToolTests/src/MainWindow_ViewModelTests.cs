@@ -6,7 +6,11 @@ using XPathAutoSuggest;
 
 namespace XPathToolTests
 {
+    /// <summary>
+    /// The view model is a WPF DependencyObject, which needs PresentationCore: Windows only.
+    /// </summary>
     [TestFixture]
+    [Platform("Win")]
     public class MainWindow_ViewModelTests
     {
         private string _SampleXml = @"<?xml version=""1.0"" encoding=""ISO-8859-1""?>

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using NUnit.Framework;
 using XPathAutoSuggest;
+using XmlHelperNode = XPathTool.XmlHelperNode;
+using XmlHelperNodeType = XPathTool.XmlHelperNodeType;
 
 namespace XPathToolTests
 {
@@ -114,13 +116,13 @@ namespace XPathToolTests
         public void GetNodeNameTest()
         {
             int index = 0;
-            var node = new XmlHelperNode();
+            XmlHelperNode node;
             int closeIndex = 0;
             XmlHelper help = new XmlHelper();
 
             // The index and closeIndex arguments are passed by ref, so the caller gets back the
             // position after the parsed tag; starting at zero reads the XML declaration first.
-            help.GetNode(@"<?xml version=""1.0"" encoding=""ISO-8859-1""?><bookstore>", ref node, ref index, ref closeIndex);
+            help.GetNode(@"<?xml version=""1.0"" encoding=""ISO-8859-1""?><bookstore>", out node, ref index, ref closeIndex);
             // The declaration is reported under the name "xml", without the leading "?".
             Assert.AreEqual("xml", node.NodeName, "Failed to retrieve the node name");
         }
@@ -130,7 +132,7 @@ namespace XPathToolTests
         {
             string fullTag = @"</book>";
             var xmlNode = new XmlHelperNode(fullTag);
-            Assert.AreEqual(XmlHelperNodeType.NodeClose, xmlNode.NodeType);
+            Assert.AreEqual(XmlHelperNodeType.ClosingTag, xmlNode.NodeType);
             Assert.AreEqual("book", xmlNode.NodeName);
 
         }
@@ -140,7 +142,7 @@ namespace XPathToolTests
         {
             string fullTag = @"<book>";
             var xmlNode = new XmlHelperNode(fullTag);
-            Assert.AreEqual(XmlHelperNodeType.NodeOpen, xmlNode.NodeType);
+            Assert.AreEqual(XmlHelperNodeType.NormalWithClosingTag, xmlNode.NodeType);
             Assert.AreEqual("book", xmlNode.NodeName);
 
         }
@@ -150,7 +152,7 @@ namespace XPathToolTests
         {
             string fullTag = @"<book language=""eng"">";
             var xmlNode = new XmlHelperNode(fullTag);
-            Assert.AreEqual(XmlHelperNodeType.NodeOpen, xmlNode.NodeType);
+            Assert.AreEqual(XmlHelperNodeType.NormalWithClosingTag, xmlNode.NodeType);
             Assert.AreEqual("book", xmlNode.NodeName);
 
         }
@@ -160,7 +162,7 @@ namespace XPathToolTests
         {
             string fullTag = @"<book />";
             var xmlNode = new XmlHelperNode(fullTag);
-            Assert.AreEqual(XmlHelperNodeType.NodeCloseOpen, xmlNode.NodeType);
+            Assert.AreEqual(XmlHelperNodeType.NormalNoClosingTag, xmlNode.NodeType);
             Assert.AreEqual("book", xmlNode.NodeName);
 
         }
@@ -182,7 +184,7 @@ namespace XPathToolTests
         {
             string fullTag = @"<?xml version=""1.0"" encoding=""ISO-8859-1""?>";
             var xmlNode = new XmlHelperNode(fullTag);
-            Assert.AreEqual(XmlHelperNodeType.InfoTag, xmlNode.NodeType);
+            Assert.AreEqual(XmlHelperNodeType.Question, xmlNode.NodeType);
             Assert.AreEqual("xml", xmlNode.NodeName);
 
         }
@@ -206,7 +208,7 @@ namespace XPathToolTests
                                 }
                                 //]]>";
             var xmlNode = new XmlHelperNode(fullTag);
-            Assert.AreEqual(XmlHelperNodeType.CData, xmlNode.NodeType);
+            Assert.AreEqual(XmlHelperNodeType.XmlData, xmlNode.NodeType);
 
         }
 
@@ -263,11 +265,11 @@ namespace XPathToolTests
             string xml = _SampleXml;
             // These offsets are fixed positions in _SampleXml, so any change to its text or
             // indentation moves them and breaks the test.
-            int innerTextIndex = 237;
-            int innerTextIndex2 = 240;
+            int innerTextIndex = 233;
+            int innerTextIndex2 = 236;
             // fullTagIndex has to point at the start of the element tag that holds the attribute,
             // ahead of both inner text offsets.
-            int fullTagIndex = 224;
+            int fullTagIndex = 220;
             string expectedName = "lang";
 
             XmlHelper helper = new XmlHelper();
