@@ -112,6 +112,35 @@ namespace XPathToolTests
 
           }
 
+        /// <summary>
+        /// One case a branch of GetXPathQueries: an attribute value, part of an element's text,
+        /// and a whole numeric value.
+        /// </summary>
+        [Test]
+        public void GetXPathQueries_Suggests_By_Selection_Kind()
+        {
+            XmlHelper helper = new XmlHelper();
+
+            var queries = helper.GetXPathQueries(_SampleXml, "fr", _SampleXml.IndexOf("\"fr\"") + 1);
+            Assert.AreEqual(new[] { "/bookstore/book/title[@lang='fr']" }, queries.Select(q => q.Query).ToArray());
+
+            queries = helper.GetXPathQueries(_SampleXml, "XML", _SampleXml.IndexOf("Learning XML") + 9);
+            Assert.IsTrue(queries.Any(q => q.Query == "/bookstore/book/title[substring(., 10, 3)='XML']"),
+                "Partial text did not give a substring query on its own element");
+
+            queries = helper.GetXPathQueries(_SampleXml, "39.95", _SampleXml.IndexOf("39.95"));
+            Assert.IsTrue(queries.Any(q => q.Query == "/bookstore/book[price=\"39.95\"]/price"));
+            Assert.IsTrue(queries.Any(q => q.Query == "/bookstore/book[price>=39.95]/price"));
+        }
+
+        [Test]
+        public void ValidateXml_Gives_Message_Only_For_Malformed_Xml()
+        {
+            XmlHelper helper = new XmlHelper();
+            Assert.IsNotEmpty(helper.ValidateXml("<a><b></a>"));
+            Assert.AreEqual(string.Empty, helper.ValidateXml(_SampleXml));
+        }
+
         [Test]
         public void GetNodeNameTest()
         {
