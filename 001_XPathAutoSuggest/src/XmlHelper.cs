@@ -261,7 +261,7 @@ namespace XPathAutoSuggest
             // Substring throws if fewer than 9 characters remain after '<'.
             if (allXml.Substring(p, 9) == "<![CDATA[")
             {
-                end = allXml.IndexOf("]]>", p) + 3;
+                end = allXml.IndexOf("]]>", p) + 2;
             }
             else
             {

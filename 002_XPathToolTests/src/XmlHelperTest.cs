@@ -133,6 +133,19 @@ namespace XPathToolTests
             Assert.IsTrue(queries.Any(q => q.Query == "/bookstore/book[price>=39.95]/price"));
         }
 
+        /// <summary>
+        /// A CDATA section followed at once by its element's closing tag must not hide that tag
+        /// from the scanner, or later selections get the closed element as a parent.
+        /// </summary>
+        [Test]
+        public void GetXPathQueries_After_CData_Before_Closing_Tag()
+        {
+            string xml = "<a><b><![CDATA[x]]></b><b>y</b></a>";
+            var queries = new XmlHelper().GetXPathQueries(xml, "y", xml.IndexOf(">y<") + 1);
+            Assert.AreEqual("/a/b", queries[0].Query);
+            Assert.AreEqual("/a[1]/b[2]", queries[1].Query);
+        }
+
         [Test]
         public void ValidateXml_Gives_Message_Only_For_Malformed_Xml()
         {
@@ -191,6 +204,10 @@ namespace XPathToolTests
         {
             string fullTag = @"<book />";
             var xmlNode = new XmlHelperNode(fullTag);
+            Assert.AreEqual(XmlHelperNodeType.NormalNoClosingTag, xmlNode.NodeType);
+            Assert.AreEqual("book", xmlNode.NodeName);
+
+            xmlNode = new XmlHelperNode(@"<book/>");
             Assert.AreEqual(XmlHelperNodeType.NormalNoClosingTag, xmlNode.NodeType);
             Assert.AreEqual("book", xmlNode.NodeName);
 

@@ -62,7 +62,11 @@ namespace XPathTool
       {
         this.NodeType = XmlHelperNodeType.NormalNoClosingTag;
         pos = newNodeText.IndexOf(" ");
-        // "<item id=\"1\"/>" gives "item".
+        // "<item id=\"1\"/>" and "<item/>" give "item".
+        if (pos < 0)
+        {
+          pos = newNodeText.Length - 2;
+        }
         _NodeName = newNodeText.Substring(1, pos - 1);
       }
       else if (newNodeText.StartsWith("</"))
