@@ -154,6 +154,11 @@ namespace XPathAutoSuggest
                 {
                     nodeVal = GetNodeVal(allXml, selectionStart);
                 }
+                // A self-closing tag is never pushed above, yet the selected attribute is its own.
+                else if (aNode.NodeType == XmlHelperNodeType.NormalNoClosingTag)
+                {
+                    tagStack.Push(aNode);
+                }
             }
 
             // by this time the min path required to extract the text is in the tag stack

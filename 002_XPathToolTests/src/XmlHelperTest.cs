@@ -113,8 +113,8 @@ namespace XPathToolTests
           }
 
         /// <summary>
-        /// One case a branch of GetXPathQueries: an attribute value, part of an element's text,
-        /// and a whole numeric value.
+        /// One case a branch of GetXPathQueries: an attribute value, an attribute value in a
+        /// self-closing element, part of an element's text, and a whole numeric value.
         /// </summary>
         [Test]
         public void GetXPathQueries_Suggests_By_Selection_Kind()
@@ -123,6 +123,9 @@ namespace XPathToolTests
 
             var queries = helper.GetXPathQueries(_SampleXml, "fr", _SampleXml.IndexOf("\"fr\"") + 1);
             Assert.AreEqual(new[] { "/bookstore/book/title[@lang='fr']" }, queries.Select(q => q.Query).ToArray());
+
+            queries = helper.GetXPathQueries(_SampleXml2, "Culture", _SampleXml2.IndexOf("Culture"));
+            Assert.AreEqual(new[] { "/countries/country/Products/Product[@name='Culture']" }, queries.Select(q => q.Query).ToArray());
 
             queries = helper.GetXPathQueries(_SampleXml, "XML", _SampleXml.IndexOf("Learning XML") + 9);
             Assert.IsTrue(queries.Any(q => q.Query == "/bookstore/book/title[substring(., 10, 3)='XML']"),
