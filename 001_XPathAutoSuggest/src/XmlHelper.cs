@@ -263,8 +263,7 @@ namespace XPathAutoSuggest
             // '>' inside an attribute value cuts the tag short.
             p = allXml.IndexOf("<", p); ;
             int end = p + 1;
-            // Substring throws if fewer than 9 characters remain after '<'.
-            if (allXml.Substring(p, 9) == "<![CDATA[")
+            if (allXml.Substring(p, Math.Min(9, allXml.Length - p)) == "<![CDATA[")
             {
                 end = allXml.IndexOf("]]>", p) + 2;
             }

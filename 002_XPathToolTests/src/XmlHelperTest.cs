@@ -114,7 +114,8 @@ namespace XPathToolTests
 
         /// <summary>
         /// One case a branch of GetXPathQueries: an attribute value, an attribute value in a
-        /// self-closing element, part of an element's text, and a whole numeric value.
+        /// self-closing element, part of an element's text, part of the text in the last element
+        /// of a short document, and a whole numeric value.
         /// </summary>
         [Test]
         public void GetXPathQueries_Suggests_By_Selection_Kind()
@@ -130,6 +131,9 @@ namespace XPathToolTests
             queries = helper.GetXPathQueries(_SampleXml, "XML", _SampleXml.IndexOf("Learning XML") + 9);
             Assert.IsTrue(queries.Any(q => q.Query == "/bookstore/book/title[substring(., 10, 3)='XML']"),
                 "Partial text did not give a substring query on its own element");
+
+            queries = helper.GetXPathQueries("<a><b>xyz</b></a>", "y", 7);
+            Assert.AreEqual(new[] { "/a/b", "/a[1]/b[1]", "/a/b[substring(., 2, 1)='y']" }, queries.Select(q => q.Query).ToArray());
 
             queries = helper.GetXPathQueries(_SampleXml, "39.95", _SampleXml.IndexOf("39.95"));
             Assert.IsTrue(queries.Any(q => q.Query == "/bookstore/book[price=\"39.95\"]/price"));
