@@ -164,11 +164,12 @@ namespace XPathAutoSuggest
             // by this time the min path required to extract the text is in the tag stack
             RemoveMoreSpecificPaths(nodePathCounts, tagStack) ;
 
-            // Shorter paths are ancestors, so ordering by length yields root-to-leaf steps, e.g.
-            // "/ratings[1]/movie[2]".
-            indexedPath = nodePathCounts.OrderBy(kvp => kvp.Key.Length)
-                                        .Aggregate("", (s1, s2) => s1 + @"/" + LastNode(s2.Key) + "[" + s2.Value.ToString() + "]");
             string simpleNodePath = tagStack.Reverse().Aggregate("", (s1, s2) => s1 + @"/" + s2.NodeName);
+            // Only the counts of the selection's ancestors and its own element are steps; ordering
+            // them by length yields root-to-leaf steps, e.g. "/ratings[1]/movie[2]".
+            indexedPath = nodePathCounts.Where(kvp => (simpleNodePath + "/").StartsWith(kvp.Key + "/"))
+                                        .OrderBy(kvp => kvp.Key.Length)
+                                        .Aggregate("", (s1, s2) => s1 + @"/" + LastNode(s2.Key) + "[" + s2.Value.ToString() + "]");
 
             return simpleNodePath ;
         }

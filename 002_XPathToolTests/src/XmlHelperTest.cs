@@ -110,6 +110,11 @@ namespace XPathToolTests
             // even though only three books carry a title.
             Assert.IsTrue(filterName.Contains("book[4]"), "Expected the indexed path to contain a reference to the 4th book");
 
+            // An earlier sibling of an ancestor (name) must not become a step of the indexed path.
+            string config = "<config><name>web</name><settings><port>8080</port></settings></config>";
+            helper.GetNodePath(config, "8080", config.IndexOf("8080"), out nodeName, out filterName, out childNode);
+            Assert.AreEqual("/config[1]/settings[1]/port[1]", filterName);
+
           }
 
         /// <summary>
