@@ -125,12 +125,12 @@ namespace XPathAutoSuggest
 
                 if (aNode.NodeType == XmlHelperNodeType.ClosingTag)
                 {
-                    // Prunes child paths before popping so sibling counts restart under the
-                    // parent.
+                    // Drops the counts below the closed element before popping, so the children of
+                    // its next sibling of the same name count from one.
                     RemoveMoreSpecificPaths(nodePathCounts, tagStack);
                     tagStack.Pop();
                 }
-                else if (aNode.NodeType == XmlHelperNodeType.NormalWithClosingTag)
+                else if (aNode.NodeType == XmlHelperNodeType.NormalWithClosingTag || aNode.NodeType == XmlHelperNodeType.NormalNoClosingTag)
                 {
                     tagStack.Push(aNode);
                     // Joins the stack root-first, e.g. "/ratings/movie".
@@ -139,6 +139,9 @@ namespace XPathAutoSuggest
                         nodePathCounts[curPath] += 1;
                     else
                         nodePathCounts.Add(curPath, 1);
+                    // A self-closing sibling counts too, but no closing tag will pop it.
+                    if (aNode.NodeType == XmlHelperNodeType.NormalNoClosingTag)
+                        tagStack.Pop();
                 }
             }
             if (aNode.NodeType == XmlHelperNodeType.Comment || aNode.NodeType == XmlHelperNodeType.Question || aNode.NodeType == XmlHelperNodeType.XmlData)
@@ -175,8 +178,8 @@ namespace XPathAutoSuggest
         }
 
         /// <summary>
-        /// Drops counts for paths under the parent other than the current path and the parent
-        /// itself, so only the current branch keeps its position.
+        /// Drops the counts of the paths below the current path, so only the current path and its
+        /// ancestors keep their positions.
         /// </summary>
         public void RemoveMoreSpecificPaths(Dictionary<string, int> nodePathCounts, Stack<XmlHelperNode> tagStack)
         {
@@ -185,10 +188,9 @@ namespace XPathAutoSuggest
             if(string.IsNullOrEmpty(curPath))
                 return ;
 
-            string parentPath = curPath.Substring(0, curPath.LastIndexOf('/'));
             if (nodePathCounts.ContainsKey(curPath))
             {
-                string[] removeNodes = nodePathCounts.Where( n => n.Key.StartsWith(parentPath) && n.Key != curPath && n.Key != parentPath ). Select(n => n.Key) .ToArray();
+                string[] removeNodes = nodePathCounts.Where( n => n.Key.StartsWith(curPath + "/") ). Select(n => n.Key) .ToArray();
                 foreach (var aNode in removeNodes)
                     if (nodePathCounts.ContainsKey(aNode))
                         nodePathCounts.Remove(aNode);

@@ -115,6 +115,11 @@ namespace XPathToolTests
             helper.GetNodePath(config, "8080", config.IndexOf("8080"), out nodeName, out filterName, out childNode);
             Assert.AreEqual("/config[1]/settings[1]/port[1]", filterName);
 
+            // Self-closing siblings and a sibling of another name between them still count.
+            string shop = "<shop><item>Pen</item><box/><box><item>In</item></box><item/><item>Cap</item></shop>";
+            helper.GetNodePath(shop, "Cap", shop.IndexOf("Cap"), out nodeName, out filterName, out childNode);
+            Assert.AreEqual("/shop[1]/item[3]", filterName);
+
           }
 
         /// <summary>
