@@ -26,7 +26,7 @@ namespace XPathAutoSuggest
         #region Dependency Property Definitions
 
         public static DependencyProperty FormattedXmlProperty =
-            DependencyProperty.Register("FormattedXml", typeof(string), typeof(ModelView_MainWindow), new UIPropertyMetadata(""));
+            DependencyProperty.Register("FormattedXml", typeof(string), typeof(ModelView_MainWindow), new UIPropertyMetadata("", OnFormattedXmlChanged));
 
         public static readonly DependencyProperty StatusInfoProperty =
            DependencyProperty.Register("StatusInfo", typeof(string), typeof(ModelView_MainWindow),
@@ -175,6 +175,15 @@ namespace XPathAutoSuggest
                    // as OpenCommandExecute does.
                    _IsDirty = true;
             }
+        }
+
+        /// <summary>
+        /// A binding sets the value without the setter, so an edit in the view marks the document
+        /// dirty here.
+        /// </summary>
+        private static void OnFormattedXmlChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((ModelView_MainWindow)d)._IsDirty = true;
         }
 
         /// <summary>
@@ -340,7 +349,11 @@ namespace XPathAutoSuggest
         public void OpenCommandExecute()
         {
             String message;
-            this._FileName = this._FileIOHelper.GetOpenFileName();
+            // A cancelled dialog gives no name; the current file and text stay.
+            string fileName = this._FileIOHelper.GetOpenFileName();
+            if (string.IsNullOrEmpty(fileName))
+                return;
+            this._FileName = fileName;
             string NewXml = _FileIOHelper.ReadFile(this._FileName);
             // XML that is not well-formed is still put into the editor below so the user can
             // correct it. Only the message and optional box report the problem.
@@ -365,8 +378,8 @@ namespace XPathAutoSuggest
         public void NewExecute()
         {
             this._FileName = string.Empty;
-            this._IsDirty = false;
             this.FormattedXml = string.Empty;
+            this._IsDirty = false;
         }
 
         public void EvaluateExecute()
@@ -411,10 +424,11 @@ namespace XPathAutoSuggest
         {
             try
             {
-                // XElement.Parse needs a single root element. On failure the text is left as it
-                // was and the parser message goes to the status bar. On success the setter marks
-                // the document dirty.
-                this.FormattedXml = System.Xml.Linq.XElement.Parse(this.FormattedXml, System.Xml.Linq.LoadOptions.PreserveWhitespace).ToString();
+                // XElement.Parse needs a single root element. The old layout's whitespace is
+                // dropped, so the text is indented anew. On failure the text is left as it was and
+                // the parser message goes to the status bar. On success the setter marks the
+                // document dirty.
+                this.FormattedXml = System.Xml.Linq.XElement.Parse(this.FormattedXml, System.Xml.Linq.LoadOptions.None).ToString();
                 this.StatusInfo = string.Empty;
             }
             catch (Exception ex)
@@ -498,15 +512,19 @@ namespace XPathAutoSuggest
         {
             if (this._IsDirty)
             {
-                // Cancel aborts the close. Yes runs Save and then closes even if the save dialog
-                // returned no name. No closes without saving. This prompt does not consult
-                // ShowMessageBoxes.
+                // Cancel aborts the close. Yes runs Save and closes only if the document was saved,
+                // so a save dialog that returned no name keeps the window open. No closes without
+                // saving. This prompt does not consult ShowMessageBoxes.
                 MessageBoxResult mes = MessageBox.Show("Changes will be lost, do you want to save them now?", "Click Yes to Save", MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
                 if (mes == MessageBoxResult.Cancel)
                     return;
                     
                 if (mes == MessageBoxResult.Yes)
+                {
                     this.SaveCommandExecute();
+                    if (this._IsDirty)
+                        return;
+                }
             }
 
             // The event may have no subscriber, in which case nothing closes.

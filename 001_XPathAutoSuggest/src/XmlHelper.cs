@@ -144,7 +144,9 @@ namespace XPathAutoSuggest
                         tagStack.Pop();
                 }
             }
-            if (aNode.NodeType == XmlHelperNodeType.Comment || aNode.NodeType == XmlHelperNodeType.Question || aNode.NodeType == XmlHelperNodeType.XmlData)
+            // Nothing was read before a selection at the start, or the selection lies inside a
+            // comment, instruction or CDATA section; text right after one is read below.
+            if (aNode == null || (p > selectionStart && (aNode.NodeType == XmlHelperNodeType.Comment || aNode.NodeType == XmlHelperNodeType.Question || aNode.NodeType == XmlHelperNodeType.XmlData)))
             {
                 tagName = string.Empty;
             }

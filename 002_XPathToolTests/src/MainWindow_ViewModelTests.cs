@@ -57,7 +57,8 @@ namespace XPathToolTests
             fileIoHelp.ReadFile(Arg.Any<string>()).Returns(simpleXml);
 
             string outFileName = "MyFileName";
-            fileIoHelp.GetOpenFileName().Returns(outFileName);
+            // The second open is cancelled.
+            fileIoHelp.GetOpenFileName().Returns(outFileName, string.Empty);
 
             IXPathUtility xpUtil = new XmlHelper();
             var viewModel = new ModelView_MainWindow(xpUtil, fileIoHelp);
@@ -67,6 +68,12 @@ namespace XPathToolTests
             // The status message has to include the name returned by the file dialog helper,
             // wrapped in single quotes.
             Assert.AreEqual("Loaded file '" + outFileName +"'", viewModel.StatusInfo, "File name not set correctly");
+
+            // A cancelled open keeps the file name and the edited text.
+            viewModel.FormattedXml = "<Edited />";
+            viewModel.OpenCommandExecute();
+            Assert.AreEqual("<Edited />", viewModel.FormattedXml);
+            Assert.AreEqual(outFileName, viewModel.FileName);
         }
 
         [Test]
@@ -123,7 +130,11 @@ namespace XPathToolTests
             viewModel.ValidateXmlCommandExecute();
             
             Assert.AreEqual(viewModel.StatusInfo, string.Empty, "XML not valid after formatting");
-          
+
+            // Format indents anew, whatever the old line breaks.
+            viewModel.FormattedXml = "<a>\n<b>x</b>   <c /></a>";
+            viewModel.FormatCommandExecute();
+            Assert.AreEqual(string.Join(Environment.NewLine, "<a>", "  <b>x</b>", "  <c />", "</a>"), viewModel.FormattedXml);
         }
 
         [Test]

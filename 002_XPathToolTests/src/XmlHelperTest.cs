@@ -125,7 +125,8 @@ namespace XPathToolTests
         /// <summary>
         /// One case a branch of GetXPathQueries: an attribute value, an attribute value in a
         /// self-closing element, part of an element's text, part of the text in the last element
-        /// of a short document, and a whole numeric value.
+        /// of a short document, a whole numeric value, text right after a comment, and a selection
+        /// at the start, which gives no queries.
         /// </summary>
         [Test]
         public void GetXPathQueries_Suggests_By_Selection_Kind()
@@ -148,6 +149,12 @@ namespace XPathToolTests
             queries = helper.GetXPathQueries(_SampleXml, "39.95", _SampleXml.IndexOf("39.95"));
             Assert.IsTrue(queries.Any(q => q.Query == "/bookstore/book[price=\"39.95\"]/price"));
             Assert.IsTrue(queries.Any(q => q.Query == "/bookstore/book[price>=39.95]/price"));
+
+            string noted = "<a><b><!--c-->xyz</b></a>";
+            queries = helper.GetXPathQueries(noted, "xyz", noted.IndexOf("xyz"));
+            Assert.AreEqual(new[] { "/a/b", "/a[1]/b[1]", "/a[b=\"xyz\"]/b" }, queries.Select(q => q.Query).ToArray());
+
+            Assert.IsEmpty(helper.GetXPathQueries("<a>x</a>", "<a", 0));
         }
 
         /// <summary>
