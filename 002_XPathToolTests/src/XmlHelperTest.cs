@@ -158,6 +158,45 @@ namespace XPathToolTests
         }
 
         /// <summary>
+        /// The earlier XPathTool.XmlHelper counts positions as XmlHelper does: past a sibling of
+        /// another name, a self-closing sibling and an earlier sibling of an ancestor, and after a
+        /// CDATA section that the closing tag follows at once.
+        /// </summary>
+        [Test]
+        public void Earlier_XmlHelper_Positional_Query()
+        {
+            var helper = new XPathTool.XmlHelper();
+            string shop = "<shop><item>Pen</item><box/><box><item>In</item></box><item/><item>Cap</item></shop>";
+            Assert.AreEqual("/shop[1]/item[3]", helper.GetXPathQueries(shop, "Cap", shop.IndexOf("Cap"))[1].Query);
+
+            string xml = "<a><b><![CDATA[x]]></b><b>y</b></a>";
+            var queries = helper.GetXPathQueries(xml, "y", xml.IndexOf(">y<") + 1);
+            Assert.AreEqual(new[] { "/a/b", "/a[1]/b[2]", "/a[b=\"y\"]/b" }, queries.Select(q => q.Query).ToArray());
+        }
+
+        /// <summary>
+        /// The earlier XmlHelper for an attribute value in a self-closing element, text in the last
+        /// element of a short document, text right after a comment, and a selection at the start.
+        /// </summary>
+        [Test]
+        public void Earlier_XmlHelper_Suggests_By_Selection_Kind()
+        {
+            var helper = new XPathTool.XmlHelper();
+            string room = "<room><lamp id=\"L1\"/><lamp id=\"L2\"/></room>";
+            var queries = helper.GetXPathQueries(room, "L2", room.IndexOf("L2"));
+            Assert.AreEqual(new[] { "/room/lamp[@id='L2']" }, queries.Select(q => q.Query).ToArray());
+
+            queries = helper.GetXPathQueries("<a><b>xyz</b></a>", "y", 7);
+            Assert.AreEqual("/a/b[substring(., 2, 1)='y']", queries[2].Query);
+
+            string noted = "<a><b><!--c-->xyz</b></a>";
+            queries = helper.GetXPathQueries(noted, "xyz", noted.IndexOf("xyz"));
+            Assert.AreEqual("/a[b=\"xyz\"]/b", queries[2].Query);
+
+            Assert.IsEmpty(helper.GetXPathQueries("<a>x</a>", "<a", 0));
+        }
+
+        /// <summary>
         /// A CDATA section followed at once by its element's closing tag must not hide that tag
         /// from the scanner, or later selections get the closed element as a parent.
         /// </summary>
@@ -256,6 +295,9 @@ namespace XPathToolTests
             var xmlNode = new XmlHelperNode(fullTag);
             Assert.AreEqual(XmlHelperNodeType.Question, xmlNode.NodeType);
             Assert.AreEqual("xml", xmlNode.NodeName);
+
+            // An instruction whose target no space follows.
+            Assert.AreEqual("go", new XmlHelperNode("<?go?>").NodeName);
 
         }
 

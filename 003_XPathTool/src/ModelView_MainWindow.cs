@@ -48,7 +48,7 @@ namespace XPathTool
         /// </summary>
         public static DependencyProperty FormattedXmlProperty =
           DependencyProperty.Register("FormattedXml", typeof(string), typeof(ModelView_MainWindow),
-                                      new UIPropertyMetadata(""));
+                                      new UIPropertyMetadata("", OnFormattedXmlChanged));
         /// <summary>
         /// Informational status messages
         /// </summary>
@@ -177,6 +177,14 @@ namespace XPathTool
                 // just user edits.
                 _IsDirty = true;
             }
+        }
+        /// <summary>
+        /// A binding sets the value without the setter, so an edit in the view marks the document
+        /// dirty here.
+        /// </summary>
+        private static void OnFormattedXmlChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((ModelView_MainWindow)d)._IsDirty = true;
         }
         /// <summary>
         /// Info strings like "saved file xxx"
@@ -328,9 +336,7 @@ namespace XPathTool
         {
             // Sets _FileName only when the user confirms. On cancel the previous name stays and
             // nothing is read.
-            this.GetSaveFileName();
-
-            if (!string.IsNullOrEmpty(_FileName))
+            if (this.GetSaveFileName())
             {
                 using (StreamReader sr = File.OpenText(_FileName))
                 {
@@ -359,8 +365,8 @@ namespace XPathTool
         public void NewExecute()
         {
             _FileName = string.Empty;
-            _IsDirty = false;
             this.FormattedXml = string.Empty;
+            _IsDirty = false;
         }
         public void EvaluateExecute()
         {
@@ -414,9 +420,10 @@ namespace XPathTool
             try
             {
                 // XElement holds only the root element, so the XML declaration and anything
-                // outside the root are dropped from the text. On a parse failure the message goes
-                // to the status line and the text is left unchanged.
-                this.FormattedXml = XElement.Parse(this.FormattedXml, LoadOptions.PreserveWhitespace).ToString();
+                // outside the root are dropped from the text, and the old layout's whitespace is
+                // dropped so the text is indented anew. On a parse failure the message goes to the
+                // status line and the text is left unchanged.
+                this.FormattedXml = XElement.Parse(this.FormattedXml, LoadOptions.None).ToString();
                 this.StatusInfo = string.Empty;
             }
             catch (Exception e)
@@ -484,12 +491,16 @@ namespace XPathTool
             {
                 MessageBoxResult result = MessageBox.Show("Changes will be lost, do you want to save them now?", "Click Yes to Save", MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
 
-                // Cancel keeps the window open. Yes saves before closing, and No closes without
-                // saving.
+                // Cancel keeps the window open. Yes saves before closing, and keeps the window open
+                // when nothing was saved. No closes without saving.
                 if (result == MessageBoxResult.Cancel)
                     return;
                 else if (result == MessageBoxResult.Yes)
+                {
                     SaveCommandExecute();
+                    if (_IsDirty)
+                        return;
+                }
             }
 
             // The window closes only through this event, so with no subscriber nothing closes.
@@ -562,10 +573,10 @@ namespace XPathTool
                 return string.Empty;
             }
         }
-        private void GetSaveFileName()
+        private bool GetSaveFileName()
         {
-            // Shows an open-file dialog. On OK the choice becomes the current file and the dirty
-            // flag is cleared.
+            // Shows an open-file dialog. On OK the choice becomes the current file, the dirty
+            // flag is cleared and true is returned.
             System.Windows.Forms.OpenFileDialog dialog = new System.Windows.Forms.OpenFileDialog();
             dialog.Filter = "XML Files|*.xml|All Files|*.*";
             System.Windows.Forms.DialogResult result = dialog.ShowDialog();
@@ -575,6 +586,7 @@ namespace XPathTool
                 _FileName = dialog.FileName;
                 _IsDirty = false;
             }
+            return result == System.Windows.Forms.DialogResult.OK;
         }
     }
 }

@@ -218,7 +218,7 @@ namespace XPathTool
                     case XmlHelperNodeType.ClosingTag:
                     {
                         // Runs before Pop, while the closing element is still on the stack, so the
-                        // siblings it replaces are pruned and its own count survives for later
+                        // counts below it are dropped and its own count survives for later
                         // siblings.
                         RemoveMoreSpecificPaths(nodePathCounts, tagStack);
 
@@ -226,6 +226,7 @@ namespace XPathTool
                         break;
                     }
                     case XmlHelperNodeType.NormalWithClosingTag:
+                    case XmlHelperNodeType.NormalNoClosingTag:
                     {
                         tagStack.Push(aNode);
                         // Counts are taken when an element opens, so the element holding the
@@ -236,14 +237,18 @@ namespace XPathTool
                         if (nodePathCounts.ContainsKey(childPath))
                             nodePathCounts[childPath] += 1;
                         else nodePathCounts.Add(childPath, 1);
+                        // A self-closing sibling counts too, but no closing tag will pop it.
+                        if (aNode.NodeType == XmlHelperNodeType.NormalNoClosingTag)
+                            tagStack.Pop();
                         break;
                     }
                 }
             }
 
-            // The last node read was a comment, processing instruction or CDATA, so the selection
-            // cannot be inside an attribute.
-            if (aNode.NodeType == XmlHelperNodeType.Comment || aNode.NodeType == XmlHelperNodeType.Question || aNode.NodeType == XmlHelperNodeType.XmlData)
+            // Nothing was read before a selection at the start, or the selection lies inside a
+            // comment, processing instruction or CDATA section, so it cannot be inside an
+            // attribute; text right after one is read below.
+            if (aNode == null || (p > selectionStart && (aNode.NodeType == XmlHelperNodeType.Comment || aNode.NodeType == XmlHelperNodeType.Question || aNode.NodeType == XmlHelperNodeType.XmlData)))
             {
                 tagName = string.Empty;
             }
@@ -255,39 +260,42 @@ namespace XPathTool
                 {
                     nodeVal = GetNodeVal(allXml, selectionStart);
                 }
+                // A self-closing tag is never left on the stack above, yet the selected attribute
+                // is its own.
+                else if (aNode.NodeType == XmlHelperNodeType.NormalNoClosingTag)
+                {
+                    tagStack.Push(aNode);
+                }
             }
 
-            // Prunes once more against the final stack, so only counts along the chain of
-            // ancestors of the selection are left for the indexed path.
+            // Prunes once more against the final stack, dropping the counts below the selection.
             RemoveMoreSpecificPaths(nodePathCounts, tagStack);
-            // Paths are ordered by length so each step nests under the one before it: "/a" with
-            // count 1 and "/a/b" with count 2 give "/a[1]/b[2]".
-            indexedPath = nodePathCounts.OrderBy(kvp => kvp.Key.Length).Aggregate("",
+            string rv = tagStack.Reverse<XmlHelperNode>().Aggregate("", (string s1, XmlHelperNode s2) => s1 + "/" + s2.NodeName);
+            // Only the counts of the selection's ancestors and its own element are steps, ordered
+            // by length so each nests under the one before it: "/a" with count 1 and "/a/b" with
+            // count 2 give "/a[1]/b[2]".
+            indexedPath = nodePathCounts.Where(kvp => (rv + "/").StartsWith(kvp.Key + "/"))
+                                        .OrderBy(kvp => kvp.Key.Length).Aggregate("",
                                                                                (string s1, KeyValuePair<string, int> s2) =>
                                                                                s1 + "/" + LastNode(s2.Key) + "[" + s2.Value + "]");
 
-            string rv = tagStack.Reverse<XmlHelperNode>().Aggregate("", (string s1, XmlHelperNode s2) => s1 + "/" + s2.NodeName);
             return rv;
         }
 
         /// <summary>
-        /// When the current path is counted, removes every counted path under its parent except its
-        /// own, leaving only the counts that lie along its chain of ancestors.
+        /// When the current path is counted, removes every counted path below it, so only the
+        /// current path and its ancestors keep their positions.
         /// </summary>
         public void RemoveMoreSpecificPaths(Dictionary<string, int> nodePathCounts, Stack<XmlHelperNode> tagStack)
         {
             string curPath = tagStack.Reverse<XmlHelperNode>().Aggregate("", (string s1, XmlHelperNode s2) => s1 + "/" + s2.NodeName);
             if (!string.IsNullOrEmpty(curPath))
             {
-                // parentPath is "" for a top-level element, so StartsWith then matches every key
-                // except the current path.
-                string parentPath = curPath.Substring(0, curPath.LastIndexOf('/'));
-
-                // remove every other path below the parent of the current node
+                // remove every path below the current node
                 if (nodePathCounts.ContainsKey(curPath))
                 {
                     string[] maybeChildNodes =
-                        nodePathCounts.Where(n => n.Key.StartsWith(parentPath) && n.Key != curPath && n.Key != parentPath)
+                        nodePathCounts.Where(n => n.Key.StartsWith(curPath + "/"))
                             .Select(n => n.Key)
                             .ToArray();
                     foreach (string s in maybeChildNodes)
@@ -351,9 +359,10 @@ namespace XPathTool
             int rangeEnd = p + 1;
             // find the angle closing bracket
             // handle cdata explicitly 
-            if (allXml.Substring(p, 9) == "<![CDATA[")
+            if (allXml.Substring(p, Math.Min(9, allXml.Length - p)) == "<![CDATA[")
             {
-                rangeEnd = allXml.IndexOf("]]>", p) + 3;
+                // rangeEnd is the '>' of "]]>", as it is the '>' of any other tag.
+                rangeEnd = allXml.IndexOf("]]>", p) + 2;
             }
             else
             {

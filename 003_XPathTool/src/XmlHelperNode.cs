@@ -49,7 +49,11 @@ namespace XPathTool
       {
         this.NodeType = XmlHelperNodeType.Question;
         pos = newNodeText.IndexOf(" ", 2);
-        // "<?xml version=..." gives "xml".
+        // "<?xml version=..." gives "xml", and "<?go?>" gives "go".
+        if (pos < 0)
+        {
+          pos = newNodeText.Length - 2;
+        }
         _NodeName = newNodeText.Substring(2, pos - 2);
       }
       else if (newNodeText.StartsWith("<!--"))
