@@ -48,7 +48,6 @@ namespace XPathAutoSuggest
         /// </summary>
         public string GetSaveFileName()
         {
-            string fileName;
             SaveFileDialog saveFileDlg = new SaveFileDialog();
 
             // initialize the dialog filters
@@ -61,8 +60,7 @@ namespace XPathAutoSuggest
 
             if (result == DialogResult.OK)
             {
-                fileName = saveFileDlg.FileName;
-                return fileName;
+                return saveFileDlg.FileName;
             }
             else
             {
@@ -76,15 +74,11 @@ namespace XPathAutoSuggest
         /// </summary>
         public string ReadFile(string inFileName)
         {
-            string xmlText;
-
             if (File.Exists(inFileName))
             {
                 using (StreamReader sr = File.OpenText(inFileName))
                 {
-                    xmlText = sr.ReadToEnd();
-
-                    return xmlText;
+                    return sr.ReadToEnd();
                 }
             }
             

@@ -75,8 +75,7 @@ namespace XPathAutoSuggest
             // The sample document comes from the assembly's embedded resources, so the editor
             // starts with XML to query; the resource base name must match the embedded resource.
             System.Resources.ResourceManager r = new System.Resources.ResourceManager("XPathTool.Properties.Resources", System.Reflection.Assembly.GetExecutingAssembly());
-            string XmlSource = r.GetString("sampleXml");
-            this.FormattedXml = XmlSource;
+            this.FormattedXml = r.GetString("sampleXml");
 
             _EvaluateCommand = new EvaluateCommand(this);
             _SuggestCommand = new SuggestCommand(this);
@@ -259,7 +258,7 @@ namespace XPathAutoSuggest
         #region Query Suggest Methods
         public bool SaveCommandCanExecute()
         {
-            return !string.IsNullOrEmpty(this.FormattedXml as string);
+            return !string.IsNullOrEmpty(this.FormattedXml);
         }
 
         public bool NewCanExecute()
@@ -274,12 +273,12 @@ namespace XPathAutoSuggest
 
         public bool SuggestCanExecute()
         {
-            return !string.IsNullOrEmpty(this.SelectedXml as string);
+            return !string.IsNullOrEmpty(this.SelectedXml);
         }
 
         public bool FormatCommandCanExecute()
         {
-            return !string.IsNullOrEmpty(this.FormattedXml as string);
+            return !string.IsNullOrEmpty(this.FormattedXml);
         }
 
         public bool CloseCommandCanExecute()

@@ -266,7 +266,7 @@ namespace XPathAutoSuggest
         {
             // Reads the next tag from p; CDATA ends at "]]>", other tags at the first '>', so a
             // '>' inside an attribute value cuts the tag short.
-            p = allXml.IndexOf("<", p); ;
+            p = allXml.IndexOf("<", p);
             int end = p + 1;
             if (allXml.Substring(p, Math.Min(9, allXml.Length - p)) == "<![CDATA[")
             {

@@ -94,8 +94,7 @@ namespace XPathTool
             System.Resources.ResourceManager rm = new System.Resources.ResourceManager("XPathTool.Properties.Resources", System.Reflection.Assembly.GetExecutingAssembly());
 
             // load example test file 
-            var first100chars = rm.GetString("sampleXml");
-            this.FormattedXml = first100chars;
+            this.FormattedXml = rm.GetString("sampleXml");
 
 
             _EvaluateCommand = new EvaluateCommand(this);
