@@ -282,12 +282,12 @@ namespace XPathAutoSuggest
         }
 
       
-        public int GetPeerCount(string allXMl, string path)
+        public int GetPeerCount(string allXml, string path)
         {
             XmlDocument doc = new XmlDocument();
             // No resolver, so external DTDs and entities are not fetched while loading.
             doc.XmlResolver = null;
-            using (StringReader sr = new StringReader(allXMl))
+            using (StringReader sr = new StringReader(allXml))
             {
                 doc.Load(sr);
                 return doc.SelectNodes(path).Count ;

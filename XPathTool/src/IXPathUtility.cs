@@ -27,6 +27,6 @@ namespace XPathTool
         string GetTagName(string allXml, int selPos, int p, int nodeStart);
         string GetNodeVal(string allXml, int selectionStart);
         void GetNode(string allXml, out XmlHelperNode aNode, ref int p, ref int tagStart);
-        int GetPeerCount(string allXMl, string path);
+        int GetPeerCount(string allXml, string path);
     }   
 }

@@ -335,7 +335,7 @@ namespace XPathTool
         {
             // Sets _FileName only when the user confirms. On cancel the previous name stays and
             // nothing is read.
-            if (this.GetSaveFileName())
+            if (this.GetOpenFileName())
             {
                 using (StreamReader sr = File.OpenText(_FileName))
                 {
@@ -572,7 +572,7 @@ namespace XPathTool
                 return string.Empty;
             }
         }
-        private bool GetSaveFileName()
+        private bool GetOpenFileName()
         {
             // Shows an open-file dialog. On OK the choice becomes the current file, the dirty
             // flag is cleared and true is returned.

@@ -44,35 +44,33 @@ namespace XPathTool
                                                                     int selectionStart)
         {
             var rv = new ObservableCollection<QueryDescPair>();
-            string attName, nodeVal, newSpecificPath;
-            string indexedPath = GetNodePath(allXml, selectedText, selectionStart, out attName, out newSpecificPath, out nodeVal);
+            string attName, nodeVal, indexedPath;
+            string simpleNodePath = GetNodePath(allXml, selectedText, selectionStart, out attName, out indexedPath, out nodeVal);
 
-            // translate the indexedPath to a new result string.
-            string newIndexedPath;
+            // translate the simpleNodePath to a new result string.
+            string nodeQuery;
             int parentSlash;
             // handle a case with concurrent and matching attr and val
             if (!string.IsNullOrEmpty(attName))
             {
-                string prefix = indexedPath;
-
                 // The value is inserted as is, so a value that contains a single quote gives a
                 // broken query.
-                newIndexedPath = prefix + "[@" + attName + "='" + selectedText + "']";
-                rv.Add(new QueryDescPair { Query = newIndexedPath, Description = "Fetch node by attribute value" });
+                nodeQuery = simpleNodePath + "[@" + attName + "='" + selectedText + "']";
+                rv.Add(new QueryDescPair { Query = nodeQuery, Description = "Fetch node by attribute value" });
             }
-            else if (!string.IsNullOrEmpty(indexedPath))
+            else if (!string.IsNullOrEmpty(simpleNodePath))
             {
-                rv.Add(new QueryDescPair { Query = indexedPath, Description = "" });
+                rv.Add(new QueryDescPair { Query = simpleNodePath, Description = "" });
 
                 // build a path based on index of selected, and other paths that will be append to it for the description that will
                 // go to the Clipboard
 
-                newIndexedPath = indexedPath;
-                parentSlash = indexedPath.LastIndexOf("/");
+                nodeQuery = simpleNodePath;
+                parentSlash = simpleNodePath.LastIndexOf("/");
 
-                if (!string.IsNullOrEmpty(newSpecificPath))
+                if (!string.IsNullOrEmpty(indexedPath))
                 {
-                    rv.Add(new QueryDescPair { Query = newSpecificPath, Description = "Seek elements using positions" });
+                    rv.Add(new QueryDescPair { Query = indexedPath, Description = "Seek elements using positions" });
                 }
 
                 // determine if it is unique
@@ -86,7 +84,7 @@ namespace XPathTool
                 var regex = new Regex(pattern, RegexOptions.Multiline | RegexOptions.IgnorePatternWhitespace);
 
                 // Match the regular expression pattern against the text.
-                Match match = regex.Match(newSpecificPath);
+                Match match = regex.Match(indexedPath);
                 int multiCount = 0;
                 while (match.Success)
                 {
@@ -104,18 +102,18 @@ namespace XPathTool
                     // Turns "/a/b" into "/a[b="value"]/b", filtering the parent by the child's
                     // text and then stepping back down to the child. Used only when the selection
                     // is the whole text of the node.
-                    string mostIdentifyingPath = newIndexedPath.Substring(0, parentSlash) + "[" +
-                                                 newIndexedPath.Substring(parentSlash + 1) + "=" + "\"" + nodeVal +
+                    string mostIdentifyingPath = nodeQuery.Substring(0, parentSlash) + "[" +
+                                                 nodeQuery.Substring(parentSlash + 1) + "=" + "\"" + nodeVal +
                                                  "\"" +
-                                                 "]/" + newIndexedPath.Substring(parentSlash + 1);
+                                                 "]/" + nodeQuery.Substring(parentSlash + 1);
                     rv.Add(new QueryDescPair { Query = mostIdentifyingPath, Description = "Select the node having value " + nodeVal });
 
                     double d;
                     if (Double.TryParse(nodeVal, out d))
                     {
-                        string alternativePath = newIndexedPath.Substring(0, parentSlash) + "[" +
-                                                 newIndexedPath.Substring(parentSlash + 1) + ">=" + selectedText +
-                                                 "]" + newIndexedPath.Substring(parentSlash);
+                        string alternativePath = nodeQuery.Substring(0, parentSlash) + "[" +
+                                                 nodeQuery.Substring(parentSlash + 1) + ">=" + selectedText +
+                                                 "]" + nodeQuery.Substring(parentSlash);
                         // The step after the predicate comes from Substring(parentSlash), which
                         // keeps the leading slash, so it reads ".../name[name>=value]/name".
                         rv.Add(new QueryDescPair
@@ -130,7 +128,7 @@ namespace XPathTool
                     // IndexOf is zero-based and XPath substring() is one-based, hence the +1;
                     // selecting "bc" in "abc" gives substring(., 2, 2).
                     int valStart = nodeVal.IndexOf(selectedText) + 1;
-                    string containMatch = newIndexedPath + "[substring(., " + valStart + ", " + selectedText.Length +
+                    string containMatch = nodeQuery + "[substring(., " + valStart + ", " + selectedText.Length +
                                           ")=" + "'" + selectedText + "'" + "]";
                     rv.Add(new QueryDescPair { Query = containMatch, Description = "Select node on partial match" });
                 }
@@ -375,10 +373,10 @@ namespace XPathTool
             p = rangeEnd + 1;
         }
 
-        public int GetPeerCount(string allXMl, string path)
+        public int GetPeerCount(string allXml, string path)
         {
             var doc = new XmlDocument();
-            using (var sr = new StringReader(allXMl))
+            using (var sr = new StringReader(allXml))
             {
                 // Parses the whole text each call; malformed XML throws from Load and an invalid
                 // path throws from SelectNodes.
