@@ -8,9 +8,7 @@ using System.Windows.Input;
 using System.Xml;
 using System.Xml.XPath;
 using XPathAutoSuggest;
-#pragma warning disable 004
 using System.Xml.Linq;
-#pragma warning restore 004
 
 namespace XPathTool
 {

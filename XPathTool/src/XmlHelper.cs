@@ -161,9 +161,7 @@ namespace XPathTool
                         // In this overload a count is taken only when an element closes, so
                         // ordinal is the number of same-path elements already closed before the
                         // selection, 0 when there are none.
-                        string childPath = tagStack.Reverse<XmlHelperNode>().Aggregate("",
-                                                                                        (string s1, XmlHelperNode s2) =>
-                                                                                        s1 + "/" + s2.NodeName);
+                        string childPath = tagStack.Reverse().Aggregate("", (s1, s2) => s1 + "/" + s2.NodeName);
                         if (nodePathCounts.ContainsKey(childPath))
                             nodePathCounts[childPath] += 1;
                         else
@@ -188,7 +186,7 @@ namespace XPathTool
                 nodeVal = GetNodeVal(allXml, selectionStart);
             }
 
-            string rv = tagStack.Reverse<XmlHelperNode>().Aggregate("", (string s1, XmlHelperNode s2) => s1 + "/" + s2.NodeName);
+            string rv = tagStack.Reverse().Aggregate("", (s1, s2) => s1 + "/" + s2.NodeName);
             if (nodePathCounts.ContainsKey(rv))
                 ordinal = nodePathCounts[rv];
             else
@@ -229,9 +227,7 @@ namespace XPathTool
                         tagStack.Push(aNode);
                         // Counts are taken when an element opens, so the element holding the
                         // selection already counts itself and its position is one-based.
-                        string childPath = tagStack.Reverse<XmlHelperNode>().Aggregate("",
-                                                                                        (string s1, XmlHelperNode s2) =>
-                                                                                        s1 + "/" + s2.NodeName);
+                        string childPath = tagStack.Reverse().Aggregate("", (s1, s2) => s1 + "/" + s2.NodeName);
                         if (nodePathCounts.ContainsKey(childPath))
                             nodePathCounts[childPath] += 1;
                         else nodePathCounts.Add(childPath, 1);
@@ -268,14 +264,13 @@ namespace XPathTool
 
             // Prunes once more against the final stack, dropping the counts below the selection.
             RemoveMoreSpecificPaths(nodePathCounts, tagStack);
-            string rv = tagStack.Reverse<XmlHelperNode>().Aggregate("", (string s1, XmlHelperNode s2) => s1 + "/" + s2.NodeName);
+            string rv = tagStack.Reverse().Aggregate("", (s1, s2) => s1 + "/" + s2.NodeName);
             // Only the counts of the selection's ancestors and its own element are steps, ordered
             // by length so each nests under the one before it: "/a" with count 1 and "/a/b" with
             // count 2 give "/a[1]/b[2]".
             indexedPath = nodePathCounts.Where(kvp => (rv + "/").StartsWith(kvp.Key + "/"))
-                                        .OrderBy(kvp => kvp.Key.Length).Aggregate("",
-                                                                               (string s1, KeyValuePair<string, int> s2) =>
-                                                                               s1 + "/" + LastNode(s2.Key) + "[" + s2.Value + "]");
+                                        .OrderBy(kvp => kvp.Key.Length)
+                                        .Aggregate("", (s1, s2) => s1 + "/" + LastNode(s2.Key) + "[" + s2.Value + "]");
 
             return rv;
         }
@@ -286,7 +281,7 @@ namespace XPathTool
         /// </summary>
         public void RemoveMoreSpecificPaths(Dictionary<string, int> nodePathCounts, Stack<XmlHelperNode> tagStack)
         {
-            string curPath = tagStack.Reverse<XmlHelperNode>().Aggregate("", (string s1, XmlHelperNode s2) => s1 + "/" + s2.NodeName);
+            string curPath = tagStack.Reverse().Aggregate("", (s1, s2) => s1 + "/" + s2.NodeName);
             if (!string.IsNullOrEmpty(curPath))
             {
                 // remove every path below the current node
