@@ -508,8 +508,8 @@ namespace XPathTool
         }
         public void AboutCommandExecute()
         {
-            AboutForm vm = new AboutForm();
-            vm.ShowDialog();
+            AboutForm aboutForm = new AboutForm();
+            aboutForm.ShowDialog();
         }
 
         //
